@@ -1,0 +1,4 @@
+using Ionic.Zip;
+
+namespace IceUpdaterLib.Patch {
+}
