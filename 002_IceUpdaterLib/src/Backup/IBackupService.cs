@@ -23,7 +23,7 @@ namespace IceUpdaterLib.Backup {
 
             // The folder is named by local time to the second. A second backup in the same second
             // reuses the folder, because CreateDirectory doesn't fail on an existing one.
-            var backupPath = Path.Combine(backupLocation, System.DateTime.Now.ToString(@"yyyy-MM-dd_HH.mm.ss"));
+            var backupPath = Path.Combine(backupLocation, System.DateTime.Now.ToString(IceBackup.FolderNameFormat));
 
             Directory.CreateDirectory(backupPath);
 

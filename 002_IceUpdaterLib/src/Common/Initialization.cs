@@ -1,4 +1,5 @@
 using IceUpdaterLib.IceObjects;
+using IceUpdaterLib.Notification;
 using IceUpdaterLib.Tomcat;
 using System;
 using System.Collections.Generic;
@@ -6,6 +7,20 @@ using System.IO;
 
 namespace IceUpdaterLib.Common {
     public static class Initialization {
+        /// <summary>
+        /// Tells the user of every problem the sanity check finds, in one warning. The program
+        /// goes on either way.
+        /// </summary>
+        public static void AssertEnvironmentSanity(IceConfig config, IceVersion mostRecentUpdater, ITomcatPathProvider pathProvider) {
+            var failures = new SanityCheck().PerformCheck(config, mostRecentUpdater, pathProvider);
+            if (failures.Count == 0) return;
+
+            NotificationService.Warn(new Warning() {
+                Title = "Problems Found",
+                Message = "The following problems were found:\n\n" + string.Join("\n", failures)
+            });
+        }
+
         /// <summary>
         /// Collects problems as messages instead of throwing. Every check here passes hardFailure
         /// false.
@@ -66,7 +81,7 @@ namespace IceUpdaterLib.Common {
                 foreach (var file in updateFilesInfo) {
                     AssertOrFail(file.FullName.Length < MaxFileLength, $"File path in updater is too long to process: '{file.FullName}'", hardFailure: false);
                     
-                    var relativePath = file.FullName.Substring(updateSourcePath.Length).Trim('\\');
+                    var relativePath = file.FullName.Substring(updateSourcePath.Length).Trim(Path.DirectorySeparatorChar);
                     var finalDestinationPath = Path.Combine(iceTargetPath, relativePath);
                     AssertOrFail(finalDestinationPath.Length < MaxFileLength, $"File path after update would be too long for Windows to accept: '{finalDestinationPath}'", hardFailure: false);
                 }

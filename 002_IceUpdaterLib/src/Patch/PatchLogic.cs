@@ -7,6 +7,7 @@ using IceUpdaterLib.Backup;
 using IceUpdaterLib.Common;
 using IceUpdaterLib.IceObjects;
 using System.Xml.Serialization;
+using Ionic.Zip;
 
 namespace IceUpdaterLib.Patch
 {
@@ -90,6 +91,18 @@ namespace IceUpdaterLib.Patch
 
         }
 
+        /// <summary>
+        /// Writes the folder's contents as a zip at archivePath, replacing any file there.
+        /// </summary>
+        public static void CreateWebArchive(string sourceFolder, string archivePath)
+        {
+            using (ZipFile archive = new ZipFile())
+            {
+                archive.AddDirectory(sourceFolder);
+                archive.Save(archivePath);
+            }
+        }
+
         public static void DeleteAllFiles(string directory)
         {
             DeleteAllFiles(new DirectoryInfo(directory));
@@ -148,8 +161,8 @@ namespace IceUpdaterLib.Patch
             {
                 // Gives a path relative to sourceDir, e.g. "C:\src\a\b.txt" becomes "a\b.txt".
                 string relativePath = fileInfo.FullName
-                    .Replace(sourceDir, "")
-                    .Trim('\\');
+                    .Replace(dir.FullName, "")
+                    .Trim(Path.DirectorySeparatorChar);
 
                 string targetPath = Path.Combine(targetDir, relativePath);
                 string targetFolder = Path.GetDirectoryName(targetPath);

@@ -40,6 +40,11 @@ namespace IceUpdaterLib.Patch
         public IBackupService BackupService { get; private set; }
         public string IceInstallPath => PathProvider.GetIceInstallPath();
         public string TomcatPath => PathProvider.GetTomcatPath();
+
+        /// <summary>
+        /// The updater's ICE folder for UpdaterFiles, the ICE install for IceApplicationFiles.
+        /// </summary>
+        public string GetTargetFolder(MidPatch.PatchTarget target) => target == MidPatch.PatchTarget.UpdaterFiles ? Updater.UpdaterIceFolderPath : IceInstallPath;
         public string ApplicationDirectory
         {
             get
@@ -145,6 +150,7 @@ namespace IceUpdaterLib.Patch
                 new PrePatch.BackupDirectoryValidation(),
                 new PrePatch.VerifyIceFilesExist(),
                 new PrePatch.ConfigFileContentsPreCheckStep(),
+                new PrePatch.DisableDefaultSecurityUsersStep(),
                 new PrePatch.SetThreadCountStep(),
                 new PrePatch.CloseTomcatWarningStep(),
                 new PrePatch.VerifyFilesNotInUseStep()

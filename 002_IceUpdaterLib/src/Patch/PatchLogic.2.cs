@@ -1,4 +1,0 @@
-using Ionic.Zip;
-
-namespace IceUpdaterLib.Patch {
-}
