@@ -107,10 +107,10 @@ namespace IceUpdaterWin.ViewModel
             }
             set
             {
-                // Sorted by the version string, highest first. The first entry becomes the default
-                // selection. A null or empty list leaves the selection null.
+                // Sorted by IceVersion's own order, highest first. The first entry becomes the
+                // default selection. A null or empty list leaves the selection null.
                 _AvailableUpdaters = value?
-                    .OrderByDescending(x => x.VersionNumberString)
+                    .OrderByDescending(x => x)
                     .ToObservable();
 
                 NotifyPropertyChanged(nameof(AvailableUpdaters));

@@ -1,0 +1,14 @@
+using System.Windows;
+using IceUpdaterWin.ViewModel;
+
+namespace IceUpdaterWin
+{
+    public partial class MainWindow : Window
+    {
+        public MainWindow()
+        {
+            InitializeComponent();
+            DataContext = new MainViewModel();
+        }
+    }
+}
