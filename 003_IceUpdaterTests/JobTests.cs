@@ -76,6 +76,9 @@ namespace IceUpdaterTests
                 string replacements = Path.Combine(Path.GetDirectoryName(updater.UpdaterIceFolderPath), "Replacements", "WEB-INF");
                 TestProgram.Write(Path.Combine(replacements, "web.xml.in"), "<timeout>30</timeout>");
                 TestProgram.Write(Path.Combine(replacements, "web.xml.out"), "<timeout>60</timeout>");
+                TestProgram.Write(Path.Combine(updater.UpdaterIceFolderPath, "WEB-INF", "log.ini"), "level=info");
+                TestProgram.Write(Path.Combine(replacements, "log.ini.in"), "level=info");
+                TestProgram.Write(Path.Combine(replacements, "log.ini.out"), "level=debug");
 
                 program.ApplyPatch(updater);
 
@@ -86,6 +89,7 @@ namespace IceUpdaterTests
                 Assert.Contains(ConfigFileConstants.FixedOpencdsPropertiesPathParameter, File.ReadAllText(Path.Combine(install, "WEB-INF", "beans.xml")));
                 Assert.Equal("<user><enabled>false</enabled></user>", File.ReadAllText(Path.Combine(install, "sec.xml")));
                 Assert.Equal("<timeout>60</timeout>", File.ReadAllText(Path.Combine(install, "WEB-INF", "web.xml")));
+                Assert.Equal("level=debug", File.ReadAllText(Path.Combine(install, "WEB-INF", "log.ini")));
                 using (var war = ZipFile.Read(Path.Combine(program.TomcatPath, "webapps", "opencds-ice.war")))
                 {
                     Assert.Contains(PatchLogic.IcePropertiesFile, war.EntryFileNames);

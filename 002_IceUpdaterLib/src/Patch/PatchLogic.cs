@@ -221,7 +221,7 @@ namespace IceUpdaterLib.Patch
             string targetFolder)
         {
             var inFiles = Directory
-                .EnumerateFiles(replaceRoot, "*.in*", SearchOption.AllDirectories);
+                .EnumerateFiles(replaceRoot, "*.in", SearchOption.AllDirectories);
 
             foreach (string inPath in inFiles)
             {
