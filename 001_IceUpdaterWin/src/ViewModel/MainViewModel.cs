@@ -239,7 +239,7 @@ namespace IceUpdaterWin.ViewModel
 
         private void DispatcherInvoke(Action action)
         {
-            Dispatcher.CurrentDispatcher.Invoke(action);
+            Application.Current.Dispatcher.Invoke(action);
         }
 
         private void SetInstalledIceVersionString()
@@ -255,6 +255,8 @@ namespace IceUpdaterWin.ViewModel
             if (!File.Exists(historyFilePath))
             {
                 InstalledIceVersion = NOT_INSTALLED_LABEL;
+                ExecuteButtonText = "Install Selected ICE Version";
+                InstallOrUpdate = "Install";
             }
             else
             {
