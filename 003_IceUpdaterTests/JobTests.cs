@@ -31,7 +31,7 @@ namespace IceUpdaterTests
                 var viewModel = new MainViewModel(program.PathProvider, null, new FileConfigProvider(), program.BackupService);
 
                 Assert.True(File.Exists(FilePaths.ConfigPath));
-                Assert.Equal(new[] { "ICE version 1.10.0", "ICE version 1.9.0" }, viewModel.AvailableUpdaters.Select(x => x.VersionNumberString));
+                Assert.Equal(new[] { "1.10.0", "1.9.0" }, viewModel.AvailableUpdaters.Select(x => x.VersionNumberString));
                 Assert.Same(viewModel.AvailableUpdaters[0], viewModel.SelectedUpdater);
                 Assert.Equal(new[] { "2026-03-01 09:30:00", "2026-01-05 10:00:00" }, viewModel.AvailableBackups.Select(x => x.ToString()));
                 Assert.Equal("Not Installed", viewModel.InstalledIceVersion);
@@ -61,7 +61,7 @@ namespace IceUpdaterTests
 
                 Assert.True(File.Exists(Path.Combine(program.TomcatPath, "webapps", "opencds-ice", IceVersion.IceVersionFileName)));
                 Assert.False(viewModel.PathSelectRequired);
-                Assert.Equal("ICE version 1.2.3", viewModel.InstalledIceVersion);
+                Assert.Equal("1.2.3", viewModel.InstalledIceVersion);
                 Assert.Equal("Update to Selected ICE Version", viewModel.ExecuteButtonText);
             }
         }

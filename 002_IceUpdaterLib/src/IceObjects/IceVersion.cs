@@ -61,9 +61,9 @@ namespace IceUpdaterLib.IceObjects {
             var regexMatch = FileVersionRegex.Match(text);
             if (regexMatch.Length == 0) throw new InvalidOperationException($"File at '{versionFilePath}' does not contain an ICE version number");
 
-            // The whole match still carries the "ICE version" prefix. The constructor's digit
-            // filtering strips it, so "ICE version 1.2.3" yields 1.2.3.0.
-            var versionNum = regexMatch.Captures[0].Value;
+            // Only the text after the "ICE version" prefix is kept, without a line's trailing
+            // carriage return, so "ICE version 1.2.3" yields "1.2.3".
+            var versionNum = regexMatch.Groups[1].Value.Trim();
             return new IceVersion(versionNum, versionFilePath);
         }
 
