@@ -117,9 +117,10 @@ namespace IceUpdaterLib.Debugging {
         /// Starting a .txt path opens it with the program the shell associates with that extension.
         /// </summary>
         static void OpenFile(string filePath) {
-            var prc = new System.Diagnostics.Process();
-            prc.StartInfo.FileName = filePath;
-            prc.Start();
+            using (var prc = new System.Diagnostics.Process()) {
+                prc.StartInfo.FileName = filePath;
+                prc.Start();
+            }
         }
     }
 
