@@ -49,7 +49,7 @@ namespace IceUpdaterTests
         public IceVersion AddUpdater(string version)
         {
             string iceFolder = Path.Combine(FilePaths.UpdatersPath, version, PatchLogic.IcePatchFolder);
-            Write(Path.Combine(iceFolder, "WEB-INF", "beans.xml"), "<property location=" + ConfigFileConstants.OpendcdsPropertiesPathParameter + " />");
+            Write(Path.Combine(iceFolder, "WEB-INF", "beans.xml"), "<property location=" + ConfigFileConstants.OpencdsPropertiesPathParameter + " />");
             Write(Path.Combine(iceFolder, PatchLogic.IcePropertiesTemplateFile), "km.threads=\nkm.name=ice");
             Write(Path.Combine(iceFolder, "sec.xml.sample"), "<user><enabled>true</enabled></user>");
             Write(Path.Combine(iceFolder, IceVersion.IceVersionFileName), "ICE version " + version);

@@ -7,7 +7,7 @@ namespace IceUpdaterLib.Patch {
         /// <summary>
         /// Both values include their enclosing double quotes, so they match quoted text.
         /// </summary>
-        public const string OpendcdsPropertiesPathParameter = @"""file:${user.home}/.opencds/opencds.properties""";
+        public const string OpencdsPropertiesPathParameter = @"""file:${user.home}/.opencds/opencds.properties""";
         public const string FixedOpencdsPropertiesPathParameter = @"""opencds.properties""";
     }
 }

@@ -21,7 +21,7 @@ namespace IceUpdaterLib.Patch.MidPatch
             // Points ICE at the opencds.properties just written beside beans.xml.
             string beansPath = Path.Combine(folder, @"WEB-INF\beans.xml");
             string beansText = File.ReadAllText(beansPath);
-            File.WriteAllText(beansPath, beansText.Replace(ConfigFileConstants.OpendcdsPropertiesPathParameter, ConfigFileConstants.FixedOpencdsPropertiesPathParameter));
+            File.WriteAllText(beansPath, beansText.Replace(ConfigFileConstants.OpencdsPropertiesPathParameter, ConfigFileConstants.FixedOpencdsPropertiesPathParameter));
 
             return PatchStepResult.Success("Configuration files patched");
         }
