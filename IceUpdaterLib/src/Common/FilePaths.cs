@@ -59,10 +59,10 @@ namespace IceUpdaterLib.Common {
             }
         }
 
-        public static string ConfigPath => Overrides.ConfigFilePath ?? PathRelativeToApp("ice.config");
-        public static string ConfigDefinitionPath => PathRelativeToApp("ice.config.default");
-        public static string UpdatersPath => Overrides.UpdaterDirectoryPath ?? PathRelativeToApp("Updaters");
-        public static string BackupDirectoryPath => Overrides.BackupDirectoryPath ?? PathRelativeToApp("Backups");
+        public static string ConfigPath => Overrides.ConfigFilePath ?? PathRelativeToApp(Constants.IceConfig);
+        public static string ConfigDefinitionPath => PathRelativeToApp(Constants.IceDefinition);
+        public static string UpdatersPath => Overrides.UpdaterDirectoryPath ?? PathRelativeToApp(Constants.UpdaterDirectoryName);
+        public static string BackupDirectoryPath => Overrides.BackupDirectoryPath ?? PathRelativeToApp(Constants.BackupDirectoryName);
         
         private static string RunFolder {
             get {

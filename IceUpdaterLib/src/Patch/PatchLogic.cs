@@ -192,7 +192,7 @@ namespace IceUpdaterLib.Patch
                 return new List<IceVersion>(); //path doesnt exist - would have already yelled during setup
 
             // Each README.HISTORY file anywhere below the path marks one updater.
-            var files = baseDir.GetFiles("README.HISTORY", SearchOption.AllDirectories);
+            var files = baseDir.GetFiles(IceVersion.IceVersionFileName, SearchOption.AllDirectories);
             // The projection is lazy, so every enumeration parses the files again.
             var updaters = files.Select(x => IceVersion.FromFile(x.FullName));
             return updaters;

@@ -124,9 +124,7 @@ namespace IceUpdaterLib.Patch
             catch (PathTooLongException)
             {
                 throw new ProcessFailedException("Process failed at step '" + step.StepName + "'",
-                    new PathTooLongException(
-                        "The path of the ICE installer/updater or the Tomcat directory is too long, and results in file paths too long for Windows to use." +
-                        "\n\nTo resolve this issue, please ensure ICE Installation Manager is run from the recommended path 'C:\\ICE\\'"));
+                    new PathTooLongException(Common.Constants.ErrorMessages.PathTooLong));
             }
             catch (Exception ex) when (!(ex is ProcessCanceledException))
             {

@@ -9,7 +9,7 @@ namespace IceUpdaterLib.Tomcat
     {
         public bool GetPathFromUser(Window modalParent, out string tomcatPath)
         {
-            var dialog = new WPFFolderBrowserDialog("Please Select Tomcat Directory");
+            var dialog = new WPFFolderBrowserDialog(Common.Constants.TomcatPathSelectTitle);
             dialog.DereferenceLinks = true;
             var result = dialog.ShowDialog(modalParent);
             

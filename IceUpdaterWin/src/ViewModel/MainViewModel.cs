@@ -248,7 +248,7 @@ namespace IceUpdaterWin.ViewModel
 
             string historyFilePath = null;
 
-            if (installPath != null) historyFilePath = System.IO.Path.Combine(installPath, "README.HISTORY");
+            if (installPath != null) historyFilePath = System.IO.Path.Combine(installPath, IceVersion.IceVersionFileName);
 
             // When no install path is known, historyFilePath stays null and File.Exists(null)
             // returns false, so this reports "Not Installed" rather than throwing.

@@ -17,9 +17,8 @@ namespace IceUpdaterLib.Patch.PrePatch
                 return PatchStepResult.FatalResult("The necessary configuration file 'WEB-INF\\beans.xml' could not be located in the ICE files.");
 
             // The check is an exact text match, including the double quotes and forward slashes.
-            const string expectedValue = "\"file:${user.home}/.opencds/opencds.properties\"";
             string xmlContents = File.ReadAllText(configFilePath);
-            if (!xmlContents.Contains(expectedValue))
+            if (!xmlContents.Contains(ConfigFileConstants.OpencdsPropertiesPathParameter))
                 return PatchStepResult.FatalResult("The configuration file 'WEB-INF\\beans.xml' does not contain the expected opencds.properties parameter value");
 
             return PatchStepResult.Success("Configuration files contain expected parameter values");
