@@ -70,8 +70,7 @@ namespace IceUpdaterLib.Common {
                 // from first use.
                 if (_runFolder == null) {
                     var assemblyLocation = Assembly.GetEntryAssembly().Location;
-                    string pathToExecutable = (System.IO.Path.GetDirectoryName(assemblyLocation));
-                    _runFolder = pathToExecutable;
+                    _runFolder = Path.GetDirectoryName(assemblyLocation);
                 }
                 return _runFolder;
             }

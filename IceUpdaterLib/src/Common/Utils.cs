@@ -33,7 +33,7 @@ namespace IceUpdaterLib.Common {
         private static string GetExceptionInfo(Exception ex, bool debugInfo = false) {
             if (ex == null) return "[Null Exception Object]";
 
-            var exceptions = (ex.Unwind());
+            var exceptions = ex.Unwind();
 
             var builder = new StringBuilder();
 

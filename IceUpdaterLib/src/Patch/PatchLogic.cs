@@ -181,8 +181,7 @@ namespace IceUpdaterLib.Patch
         {
             var updaters = GetUpdatersInPath(basePath);
             var newestUpdater = FindMostRecentVersion(updaters);
-            string targetPath = Path.GetDirectoryName(newestUpdater.VersionFilePath);
-            return targetPath;
+            return Path.GetDirectoryName(newestUpdater.VersionFilePath);
         }
 
         public static IEnumerable<IceVersion> GetUpdatersInPath(string path)
@@ -194,8 +193,7 @@ namespace IceUpdaterLib.Patch
             // Each README.HISTORY file anywhere below the path marks one updater.
             var files = baseDir.GetFiles(IceVersion.IceVersionFileName, SearchOption.AllDirectories);
             // The projection is lazy, so every enumeration parses the files again.
-            var updaters = files.Select(x => IceVersion.FromFile(x.FullName));
-            return updaters;
+            return files.Select(x => IceVersion.FromFile(x.FullName));
         }
 
         /// <summary>
