@@ -21,18 +21,18 @@ namespace IceUpdaterLib.Patch
         public const string BackupFolderName = "Backups";
 
 
-        public static void PatchFiles(string updaterPath, IceConfig config)
+        public static void PatchFiles(string targetFolder, IceConfig config)
         {
             //Make sure opencds.properties exists - make a copy of sample propties file if not
-            string propertiesPath = Path.Combine(updaterPath, IcePropertiesFile);
-            string templatePath = Path.Combine(updaterPath, IcePropertiesTemplateFile);
+            string propertiesPath = Path.Combine(targetFolder, IcePropertiesFile);
+            string templatePath = Path.Combine(targetFolder, IcePropertiesTemplateFile);
             if (!File.Exists(propertiesPath) && File.Exists(templatePath))
                 File.Copy(templatePath, propertiesPath);
 
             //Perform the file patcing
             foreach (IceFileDefinition fileDefinition in config.FileDefinitions)
             {
-                string filePath = Path.Combine(updaterPath, fileDefinition.RelativePath);
+                string filePath = Path.Combine(targetFolder, fileDefinition.RelativePath);
                 if (!File.Exists(filePath))
                     throw new FileNotFoundException();
 
