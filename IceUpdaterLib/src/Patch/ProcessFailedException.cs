@@ -3,7 +3,7 @@ using System;
 namespace IceUpdaterLib.Patch
 {
     /// <summary>
-    /// This exception is thrown when a new process could not be started.
+    /// Thrown when a patch step fails. The step's error is the InnerException.
     /// </summary>
     public class ProcessFailedException : Exception
     {
